@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class AppSettings
+{
+    /// <summary>
+    /// Android only. Each read does a fresh JNI lookup of the package info.
+    /// </summary>
+    public static string version
+    {
+        get
+        {
+            string version = null;
+            var packageInfo = GetPackageInfo();
+            version = packageInfo.Get<string>("versionName");
+
+            return version;
+        }
+    }
+
+    public static int buildNumber
+    {
+        get
+        {
+            int versionNumber = 0;
+            var packageInfo = GetPackageInfo();
+            versionNumber = packageInfo.Get<int>("versionCode");
+
+            return versionNumber;
+        }
+    }
+
+    static AndroidJavaObject GetPackageInfo()
+    {
+        var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        var context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        var packageManager = context.Call<AndroidJavaObject>("getPackageManager", new object[0]);
+        var packageName = context.Call<string>("getPackageName", new object[0]);
+        // Flag 0 asks for package info with no extra fields.
+        return packageManager.Call<AndroidJavaObject>("getPackageInfo", packageName, 0);
+    }
+}

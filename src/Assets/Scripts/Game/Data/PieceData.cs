@@ -1,0 +1,11 @@
+using Block;
+
+namespace Assets.Scripts.Game.Data {
+	/// <summary>
+	/// Piece snapshot: its block types and current rotation.
+	/// </summary>
+	public class PieceData {
+		public BlockType[] blocks;
+		public int rotation;
+	}
+}
