@@ -12,6 +12,7 @@ public class AboutUsPanel : Menu
     internal override void Present(Action onComplete)
     {
         PosY = 0;
+        onComplete();
     }
 
     private void Start()

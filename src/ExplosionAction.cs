@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using System.Linq;
 using System.Collections;
@@ -7,10 +6,7 @@ using System.Collections.Generic;
 using Random = UnityEngine.Random;
 
 using GridSystem;
-using GridSystem.Generic;
-using GridSystem.Generic.Events;
 
-using Assets.Scripts.Framework;
 using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Framework.SceneAttach;
 

@@ -1,18 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Framework;
 using Assets.Scripts.Framework.SceneAttach;
 using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Game.Data;
-using Jackbox;
-using PieceCollection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Boosters;
-using Data;
 using Assets.Scripts.Framework.Storage;
 using InputSystem;
 using MenuSystem;
@@ -96,6 +92,7 @@ public class Game : MonoBehaviour, MessageBus.Subscriber {
         // Board and tray are initialised only after all subscriptions so no early event is missed.
         board.Init(_defaultMessageBus);
         board.pieceTray.Init(_defaultPieceGenerator, _defaultMessageBus);
+        _tutorialEngine = new TutorialEngine(this, _defaultMessageBus, maskComponent, inGameMenu);
 
         ServiceLocator.GetAdvertising().ShowBanner();
 

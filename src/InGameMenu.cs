@@ -35,6 +35,7 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
         _messageBus = MergedServiceProvider.GetService<MessageBus>();
         _messageBus.Subscribe(MessageBus.Topic.SCORE_UPDATE, this);
         _messageBus.Subscribe(MessageBus.Topic.BLOCK_PLACE, this);
+        _messageBus.Subscribe(MessageBus.Topic.WORD_FOUND, this);
 
         scoreText.text = MergedServiceProvider.GetService<IScoreManager>().rawScore.ToString();
         highScoreText.text = ServiceLocator.GetHighScore().GetHighScore().ToString();
@@ -47,6 +48,7 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
     void OnDestroy(){
         _messageBus.Unsubscribe(MessageBus.Topic.SCORE_UPDATE, this);
         _messageBus.Unsubscribe(MessageBus.Topic.BLOCK_PLACE, this);
+        _messageBus.Unsubscribe(MessageBus.Topic.WORD_FOUND, this);
         ServiceLocator.GetHighScore().RemoveListener(OnHighScoreUpdate);
         ServiceLocator.GetFinance().RemoveBalanceUpdateListener(OnBalanceUpdate);
     }

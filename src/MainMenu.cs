@@ -24,6 +24,7 @@ public class MainMenu : Menu {
 		Input.multiTouchEnabled = false;
         
         highScoreText.text = ServiceLocator.GetHighScore().GetHighScore().ToString();
+        coinText.text = ServiceLocator.GetFinance().GetBalance().ToString();
 
         ServiceLocator.GetHighScore().AddListener(OnScoreUpdate);
         

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GridSystem;
-using GridSystem.Generic;
-using GridSystem.Generic.Events;
 
 
 public class MergeAction : IAction, MessageBus.Subscriber

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GridSystem.Generic;
 
 
 public class MergeAnimation : MonoBehaviour

@@ -45,7 +45,7 @@ public class MessageBus : Provider
 
     public class Event
     {
-        public Event(Topic topic, object origin, IDictionary<string, object> data)
+        public Event(Topic topic, object origin = null, IDictionary<string, object> data = null)
         {
             this.topic = topic;
             this.origin = origin;

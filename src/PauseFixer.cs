@@ -21,10 +21,14 @@ public class PauseFixer : MonoBehaviour {
     {
         isInitialized = true;
         DontDestroyOnLoad(gameObject);
+        MoPubManager.onInterstitialShownEvent += HandleOnInterstitialShownEvent;
+        MoPubManager.onInterstitialDismissedEvent += HandleOnInterstitialDismissedEvent;
     }
 
     void OnDestroy()
     {
+        MoPubManager.onInterstitialShownEvent -= HandleOnInterstitialShownEvent;
+        MoPubManager.onInterstitialDismissedEvent -= HandleOnInterstitialDismissedEvent;
     }
 
     void OnApplicationPause(bool isPaused) {

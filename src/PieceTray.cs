@@ -48,7 +48,7 @@ public class PieceTray : MonoBehaviour
     piece.transform.localPosition = Vector3.zero;
 
     // The rotate hint is shown only for double pieces.
-    rotateCircleSpriteRenderer.enabled = piece.type == PieceType.DOUBLE;
+    rotateCircleSpriteRenderer.enabled = piece.type == PieceType.DUAL;
 
     if (piece.isRotationEnabled)
     {

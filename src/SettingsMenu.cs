@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using MenuSystem;
 using Assets.Scripts.Framework.Services;
 using System;
-using AssetSystem;
 
 public class SettingsMenu : ExpandingMenu {
 

@@ -66,12 +66,12 @@ public class TutorialPieceGenerator : ScriptableObject, IPieceGenerator
     piece.Init(messageBus);
 
     int cnt = 0;
-    // One block is made per Description, pinned to its target grid cells. This generator never
-    // sets the block's type here.
+    // One block is made per Description, pinned to its target grid cells.
     while (piece.blocks.Count < step.data.Length)
     {
       var currentDescription = step.data[cnt++];
       var block = GenerateBlock();
+      block.SetType(currentDescription.type, 0);
 
       var fixedGridPosition = block.transform.gameObject.AddComponent<FixedGridPosition>();
       fixedGridPosition.positions = currentDescription.targetPositions;

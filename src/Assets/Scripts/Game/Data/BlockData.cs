@@ -1,5 +1,3 @@
-using Block;
-
 namespace Assets.Scripts.Game.Data {
 	/// <summary>
 	/// One placed block: its grid cell and block type.

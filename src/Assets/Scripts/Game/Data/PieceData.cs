@@ -1,5 +1,3 @@
-using Block;
-
 namespace Assets.Scripts.Game.Data {
 	/// <summary>
 	/// Piece snapshot: its block types and current rotation.

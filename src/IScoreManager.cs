@@ -1,0 +1,7 @@
+/// <summary>
+/// The running score of the game.
+/// </summary>
+public interface IScoreManager
+{
+    int rawScore { get; }
+}

@@ -1,0 +1,41 @@
+/// <summary>
+/// A cell position on the grid: x is the column, y the row. Two positions are equal when both
+/// coordinates are.
+/// </summary>
+[System.Serializable]
+public struct IntVector2 : System.IEquatable<IntVector2>
+{
+    public int x;
+    public int y;
+
+    public IntVector2(int x, int y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+
+    public bool Equals(IntVector2 other)
+    {
+        return x == other.x && y == other.y;
+    }
+
+    public override bool Equals(object obj)
+    {
+        return obj is IntVector2 && Equals((IntVector2)obj);
+    }
+
+    public override int GetHashCode()
+    {
+        return x * 31 + y;
+    }
+
+    public static bool operator ==(IntVector2 a, IntVector2 b)
+    {
+        return a.Equals(b);
+    }
+
+    public static bool operator !=(IntVector2 a, IntVector2 b)
+    {
+        return !a.Equals(b);
+    }
+}
