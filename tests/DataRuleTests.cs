@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Assets.Scripts.Framework.Services;
+using Assets.Scripts.Framework.Storage;
+using Assets.Scripts.Game;
+using com.brataren.tentenworld.finance.transactions;
+using Xunit;
+
+public class DataRuleTests
+{
+    [Fact]
+    public void DictionaryKnowsTheWordsOfEachLengthFromFirstToLast()
+    {
+        Dictionary dictionary = new Dictionary();
+        // The first and last word of each list, and some between.
+        foreach (string word in new[] { "ace", "zoo", "cat", "quiz", "zoos", "tacos", "zooms", "abacus", "zoomed" })
+        {
+            Assert.True(dictionary.IsValid(word), word);
+        }
+        foreach (string word in new[] { "zzz", "tca", "aba", "zooz", "tacoss", "abacuz" })
+        {
+            Assert.False(dictionary.IsValid(word), word);
+        }
+    }
+
+    [Fact]
+    public void CrypterReadsAndWritesAesCbcWithTheHexKeyAndIso10126PaddingAsBase64()
+    {
+        Crypter crypter = new Crypter(Config.STORAGE_KEY, Config.STORAGE_IV);
+        string plain = "coins=150 ключ ü";
+
+        string secret = crypter.encrypt(plain);
+        Assert.DoesNotContain("coins", secret);
+        Assert.Equal(plain, crypter.decrypt(secret));
+        Assert.Equal(plain, new Crypter(Config.STORAGE_KEY, Config.STORAGE_IV).decrypt(secret));
+
+        // "x=1" padded as ISO 10126 does: any 12 bytes, then the pad length 13.
+        byte[] padded = Encoding.UTF8.GetBytes("x=1").Concat(Enumerable.Repeat((byte)0x55, 12)).Concat(new byte[] { 13 }).ToArray();
+        using (Aes aes = Aes.Create())
+        {
+            aes.Key = Convert.FromHexString(Config.STORAGE_KEY);
+            aes.IV = Config.STORAGE_IV;
+            aes.Padding = PaddingMode.None;
+            byte[] written = aes.CreateEncryptor().TransformFinalBlock(padded, 0, padded.Length);
+            Assert.Equal("x=1", crypter.decrypt(Convert.ToBase64String(written)));
+        }
+        byte[] otherIV = Config.STORAGE_IV.Select(b => (byte)(b ^ 1)).ToArray();
+        Assert.NotEqual(secret, new Crypter(Config.STORAGE_KEY, otherIV).encrypt(plain));
+    }
+
+    [Fact]
+    public void EncryptedFilesHoldNoPlainTextAndReadBackLineByLine()
+    {
+        string path = Path.GetTempFileName();
+        try
+        {
+            string[] lines = { "high_score=42", "sfx=False", "name=a=b" };
+            Write(path, lines);
+            string file = File.ReadAllText(path);
+            Assert.Equal(3, file.Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
+            Assert.DoesNotContain("high_score", file);
+            Assert.DoesNotContain("=4", file);
+            Assert.Equal(lines, Read(path));
+
+            // A new writer starts the file over.
+            Write(path, "coins=1");
+            Assert.Equal(new[] { "coins=1" }, Read(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    private static void Write(string path, params string[] lines)
+    {
+        EncryptedLocalWriter writer = new EncryptedLocalWriter(path, Config.STORAGE_KEY, Config.STORAGE_IV);
+        foreach (string line in lines)
+        {
+            writer.WriteLine(line);
+        }
+        writer.Close();
+    }
+
+    internal static List<string> Read(string path)
+    {
+        EncryptedLocalReader reader = new EncryptedLocalReader(path, Config.STORAGE_KEY, Config.STORAGE_IV);
+        List<string> lines = new List<string>();
+        for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+        {
+            lines.Add(line);
+        }
+        reader.Close();
+        return lines;
+    }
+}
+
+public class StorageRuleTests : PhoneTest
+{
+    [Fact]
+    public void TheStorageFileIsEncryptedWithTheGamesKey()
+    {
+        ServiceLocator.GetFinance().Reward(Reason.SCORE_REWARD, 150);
+
+        string path = Path.Combine(dataPath, EncryptedStorage.FILE_NAME);
+        Assert.DoesNotContain("coins", File.ReadAllText(path));
+        Assert.Contains("coins=150", DataRuleTests.Read(path));
+    }
+}
