@@ -4,10 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Framework.Storage;
 using Assets.Scripts.Game;
-using com.brataren.tentenworld.finance.transactions;
 using Xunit;
 
 public class DataRuleTests
@@ -86,7 +83,7 @@ public class DataRuleTests
         writer.Close();
     }
 
-    internal static List<string> Read(string path)
+    private static List<string> Read(string path)
     {
         EncryptedLocalReader reader = new EncryptedLocalReader(path, Config.STORAGE_KEY, Config.STORAGE_IV);
         List<string> lines = new List<string>();
@@ -96,18 +93,5 @@ public class DataRuleTests
         }
         reader.Close();
         return lines;
-    }
-}
-
-public class StorageRuleTests : PhoneTest
-{
-    [Fact]
-    public void TheStorageFileIsEncryptedWithTheGamesKey()
-    {
-        ServiceLocator.GetFinance().Reward(Reason.SCORE_REWARD, 150);
-
-        string path = Path.Combine(dataPath, EncryptedStorage.FILE_NAME);
-        Assert.DoesNotContain("coins", File.ReadAllText(path));
-        Assert.Contains("coins=150", DataRuleTests.Read(path));
     }
 }

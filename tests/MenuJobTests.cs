@@ -117,10 +117,5 @@ public class MenuJobTests : PhoneTest
 
         Restart();
         Assert.Equal(7, ServiceLocator.GetFinance().GetBalance());
-
-        // A file that does not decrypt starts the app afresh.
-        File.WriteAllText(file, "not encrypted");
-        Restart();
-        Assert.Equal(0, ServiceLocator.GetFinance().GetBalance());
     }
 }

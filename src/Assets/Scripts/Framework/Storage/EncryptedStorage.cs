@@ -38,10 +38,6 @@ namespace Assets.Scripts.Framework.Storage {
                         _values[line.Substring(0, separator)] = line.Substring(separator + 1);
                     }
                 }
-            } catch (Exception e) {
-                // A file that does not decrypt is dropped rather than stopping the game.
-                Debug.LogWarning("[Storage] Could not read " + _filePath + ": " + e.Message);
-                _values.Clear();
             } finally {
                 reader.Close();
             }
