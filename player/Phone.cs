@@ -26,6 +26,7 @@ namespace Player
         /// </summary>
         public static Phone Start()
         {
+            ScreenPrinter.Forget();
             GameAssets.Register();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.menuScene);
@@ -46,6 +47,7 @@ namespace Player
                 return true;
             }
 
+            ScreenPrinter.Forget();
             try
             {
                 switch (words[0] + "/" + (words.Length - 1))
@@ -84,7 +86,7 @@ namespace Player
         {
             for (int i = 1; i <= maxFrames && !Engine.quitRequested; i++)
             {
-                Engine.Frame();
+                Frame();
                 MenuManager menuManager = UnityEngine.Object.FindObjectOfType<MenuManager>();
                 if (i >= minFrames && LeanTween.tweensRunning == 0 && (menuManager == null || !menuManager.isPresenting))
                 {
@@ -93,11 +95,20 @@ namespace Player
             }
         }
 
+        /// <summary>
+        /// One frame, after which the screen notes the floating texts that are up.
+        /// </summary>
+        private static void Frame()
+        {
+            Engine.Frame();
+            ScreenPrinter.Watch();
+        }
+
         private static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
             {
-                Engine.Frame();
+                Frame();
             }
         }
 
@@ -136,7 +147,7 @@ namespace Player
             Vector2 position = ToScreen(block.position);
             Touch(TouchPhase.Began, position, Vector2.zero);
             Touch(TouchPhase.Ended, position, Vector2.zero);
-            Engine.Frame();
+            Frame();
         }
 
         /// <summary>
@@ -173,7 +184,7 @@ namespace Player
             finger = Move(finger, finger + ToScreen(target) - ToScreen(block.position));
 
             Touch(TouchPhase.Ended, finger, Vector2.zero);
-            Engine.Frame();
+            Frame();
         }
 
         private static Vector2 Move(Vector2 from, Vector2 to)
@@ -185,7 +196,7 @@ namespace Player
         private static void Touch(TouchPhase phase, Vector2 position, Vector2 delta)
         {
             Engine.SetTouches(new Touch { fingerId = 0, phase = phase, position = position, deltaPosition = delta });
-            Engine.Frame();
+            Frame();
         }
 
         private static Transform FirstBlock()

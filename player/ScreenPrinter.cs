@@ -12,11 +12,31 @@ namespace Player
     /// <summary>
     /// What the screen shows, as text: the scene, each active menu with its texts and buttons
     /// ([name] can be pressed, (name) cannot; a toggle shows its icon, e.g. [sound: on]), texts
-    /// outside the menus, and in the game the board (a letter, '.' for an empty cell, '-' for one
-    /// that takes nothing now) and the tray's piece.
+    /// outside the menus (floating texts) as quoted lines, and in the game the board (a letter, '.'
+    /// for an empty cell, '-' for one that takes nothing now) and the tray's piece.
     /// </summary>
     public static class ScreenPrinter
     {
+        private static readonly List<Text> _floatingTexts = new List<Text>();
+
+        /// <summary>
+        /// Notes the texts up outside the menus after a frame, so the screen printed once the
+        /// command has settled shows them even when they have faded out meanwhile.
+        /// </summary>
+        public static void Watch()
+        {
+            _floatingTexts.AddRange(Live<Text>().Where(IsShown).Where(t => Parent<Menu>(t.transform) == null)
+                .Where(t => !_floatingTexts.Exists(noted => ReferenceEquals(noted, t))).ToList());
+        }
+
+        /// <summary>
+        /// Forgets the noted texts as a new command starts.
+        /// </summary>
+        public static void Forget()
+        {
+            _floatingTexts.Clear();
+        }
+
         public static string Print()
         {
             StringBuilder screen = new StringBuilder();
@@ -37,7 +57,8 @@ namespace Player
                 screen.AppendLine();
             }
 
-            foreach (Text text in Live<Text>().Where(IsShown).Where(t => Parent<Menu>(t.transform) == null))
+            Watch();
+            foreach (Text text in _floatingTexts)
             {
                 screen.AppendLine("\"" + text.text + "\"");
             }

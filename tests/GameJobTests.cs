@@ -270,13 +270,8 @@ public class GameJobTests : PhoneTest
         phone.Run("wait 3.5");
         string hint = "\"" + ServiceLocator.GetLocalization().GetString(LocalizationKeys.TAP_TO_SWAP_PIECES) + "\"";
         Assert.DoesNotContain(hint, Screen());
-        int frames = 0;
-        while (frames < 60 && !Screen().Contains(hint))
-        {
-            Engine.Frame();
-            frames++;
-        }
-        Assert.InRange(frames, 1, 59);
+        phone.Run("wait 1");
+        Assert.Contains(hint, Screen());
     }
 
     [Fact]

@@ -40,7 +40,9 @@ public class MenuJobTests : PhoneTest
         phone.Run("click settings");
         Assert.Contains("[sound: on]  [notifications: on]", Line("settingsMenu"));
         phone.Run("click sound");
+        Assert.Contains("\"Sounds off\"", Screen());
         phone.Run("click notifications");
+        Assert.Contains("\"Notifications off\"", Screen());
         Assert.Contains("[sound: off]  [notifications: off]", Line("settingsMenu"));
         Assert.False(ServiceLocator.GetSettings().GetSettingBool(SettingsType.SFX));
         Assert.False(ServiceLocator.GetNotification().isEnabled);
@@ -73,7 +75,9 @@ public class MenuJobTests : PhoneTest
 
         phone.Run("click Deutsch");
         Assert.Equal("", Line("languageMenu"));
-        Assert.Equal("Ton an", ServiceLocator.GetLocalization().GetString(LocalizationKeys.SOUNDS_ON));
+        phone.Run("click settings");
+        phone.Run("click sound");
+        Assert.Contains("\"Ton aus\"", Screen());
         Assert.Equal(1f, UnityEngine.Time.timeScale);
     }
 
