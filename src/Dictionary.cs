@@ -22,10 +22,10 @@ public class Dictionary {
 			// Throws if a dictionary resource is missing, since the result is used unchecked.
 			TextAsset t = Resources.Load<TextAsset>("dictionary-" + i);
 			var content = t.text;
-			var splittedWords = content.Split('\n');
+			var splittedWords = content.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 			foreach (string w in splittedWords) {
-				// An empty line, such as a trailing newline, throws here; a first letter outside a
-				// to z throws on lookup.
+				// Empty lines, such as a trailing newline, are skipped; a first letter outside a to z
+				// throws on lookup.
 				char f = w[0];
 				d[f].Add(w);
 			}
@@ -41,10 +41,11 @@ public class Dictionary {
 	///				This is the index of the represented dictionary list
 	/// </summary>
 	public bool IsValid(string word) {
-		// Empty words throw, and lengths outside 3 to 6 or non-lowercase first letters throw
-		// KeyNotFoundException instead of returning false.
+		// Lengths outside 3 to 6, empty words included, and first letters outside a to z are not
+		// words.
 		int len = word.Length;
-		char fc = word[0];
-		return _words[len][fc].Contains(word);
+		Dictionary<char, List<string>> byLetter;
+		List<string> words;
+		return _words.TryGetValue(len, out byLetter) && byLetter.TryGetValue(word[0], out words) && words.Contains(word);
 	}
 }

@@ -16,6 +16,8 @@ public class Finger : MonoBehaviour {
 
     void Awake() {
         _spriteRenderer = GetComponent<SpriteRenderer>();
+        // Home is where the finger stands until a play call saves another.
+        _initialPosition = transform.position;
         // The loop runs for the object's lifetime; PlayTap and PlayDrag only switch which
         // animation it plays.
         StartCoroutine(AnimationLoop());

@@ -131,6 +131,7 @@ public class GameOverMenu : Menu
 
     internal override void OnMenuWillAppear()
     {
+        Destroy(shareImage);
         shareImage = null;
 
         base.OnMenuWillAppear();

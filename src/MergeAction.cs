@@ -48,8 +48,7 @@ public class MergeAction : IAction, MessageBus.Subscriber
         _messageBus = messageBus;
         _board = board;
 
-        // Subscribes on construction. Unsubscribing happens only in Execute, and only once this
-        // action has been invalidated.
+        // Subscribes on construction and unsubscribes when Execute runs.
         _messageBus.Subscribe(MessageBus.Topic.BLOCKS_MERGE, this);
     }
 
@@ -106,14 +105,16 @@ public class MergeAction : IAction, MessageBus.Subscriber
 
     public IEnumerator Execute()
     {
-        // When not invalidated this does nothing: no callback, and it stays subscribed.
-        if (!_isInvalidated)
+        _messageBus.Unsubscribe(MessageBus.Topic.BLOCKS_MERGE, this);
+
+        // An action invalidated by another merge does nothing: no merge and no callback.
+        if (_isInvalidated)
             yield break;
+
+        returnValue = MergeBlocks(connectedGridBlocks);
 
         if (callback != null)
             callback();
-
-        _messageBus.Unsubscribe(MessageBus.Topic.BLOCKS_MERGE, this);
     }
 
     #endregion

@@ -103,6 +103,11 @@ public class RewardedVideoMenu : Popup {
         // from empty.
         SetCircleProgress(coinText, coinCircle, 0, 0f, false);
 
+        // Offers the video again, whatever an earlier appearance left shown.
+        watchButton.gameObject.SetActive(true);
+        closeButton.gameObject.SetActive(true);
+        acceptButton.gameObject.SetActive(false);
+
         var multiplier = 2;
         infoText.text = string.Format(ServiceLocator.GetLocalization().GetString(LocalizationKeys.DOUBLE_COINS_QUESTION), multiplier.ToString());
     }

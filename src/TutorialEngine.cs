@@ -54,7 +54,7 @@ public class TutorialEngine : MessageBus.Subscriber
 
 	~TutorialEngine()
 	{
-		_messageBus.Unsubscribe(MessageBus.Topic.BLOCK_PLACE, this);
+		_messageBus.Unsubscribe(MessageBus.Topic.PIECE_PLACE, this);
 	}
 
     public bool isInitialTutorialFinished

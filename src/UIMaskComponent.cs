@@ -42,6 +42,13 @@ public class UIMaskComponent : MonoBehaviour
             DestroyImmediate(_maskRenderer.gameObject);
             _maskRenderer = null;
         }
+        if (_image != null)
+        {
+            // Initialize makes the full-screen texture and sprite anew.
+            Destroy(_image.sprite.texture);
+            Destroy(_image.sprite);
+            _image = null;
+        }
     }
 
     public void AnimateIn(System.Action onComplete = null)

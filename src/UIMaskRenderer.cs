@@ -48,8 +48,8 @@ public class UIMaskRenderer : MonoBehaviour {
 
 	//Resets the render texture..
 	private void ClearRenderTexture(){
-		renderCamera.targetTexture = RenderTexture.GetTemporary (Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
-		// The camera is given another target first, so it never points at the texture being
+		renderCamera.targetTexture = null;
+		// The camera lets go of the texture first, so it never points at the texture being
 		// destroyed.
 		DestroyImmediate (_renderTexture);
 		_renderTexture = null;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Assets.Scripts.Game;
+using UnityStandIn;
 using Xunit;
 
 public class DataRuleTests
@@ -18,9 +19,24 @@ public class DataRuleTests
         {
             Assert.True(dictionary.IsValid(word), word);
         }
-        foreach (string word in new[] { "zzz", "tca", "aba", "zooz", "tacoss", "abacuz" })
+        // Other lengths, capitals and signs are no words either.
+        foreach (string word in new[] { "zzz", "tca", "aba", "zooz", "tacoss", "abacuz", "", "at", "abalone", "Cat", "-ace" })
         {
             Assert.False(dictionary.IsValid(word), word);
+        }
+
+        // Lists that end with a newline, as text files often do, read the same.
+        for (int n = 3; n < 7; n++)
+        {
+            Engine.RegisterAsset("dictionary-" + n, new UnityEngine.TextAsset("ace\nzoo\n"));
+        }
+        try
+        {
+            Assert.True(new Dictionary().IsValid("zoo"));
+        }
+        finally
+        {
+            Engine.Reset();
         }
     }
 

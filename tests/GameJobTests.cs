@@ -165,6 +165,11 @@ public class GameJobTests : PhoneTest
         Assert.Equal("", Line("rewardedVideoMenu"));
         Assert.Contains("score: 3  words: 1  coins: 6  [home]  [restart]  [share]", Line("gameOverMenu"));
         Assert.Equal(3, ServiceLocator.GetHighScore().GetHighScore());
+
+        // Shown again, the popup offers the video again.
+        UnityEngine.Object.FindObjectOfType<Game>().menuManager.PresentMenu(MenuSystem.MenuType.RewardedVideo);
+        phone.Run("wait 1");
+        Assert.EndsWith("[watch]  [close]", Line("rewardedVideoMenu"));
     }
 
     [Fact]

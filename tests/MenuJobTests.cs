@@ -3,6 +3,7 @@ using System.Linq;
 using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Framework.Storage;
 using com.brataren.tentenworld.finance.transactions;
+using UnityStandIn;
 using Xunit;
 
 /// <summary>
@@ -52,6 +53,11 @@ public class MenuJobTests : PhoneTest
         Assert.Contains("[sound: off]  [notifications: off]", Line("settingsMenu"));
         phone.Run("click sound");
         Assert.True(ServiceLocator.GetSettings().GetSettingBool(SettingsType.SFX));
+
+        // Each click's sound plays on the one audio source.
+        phone.Run("click close");
+        phone.Run("click settings");
+        Assert.Single(Engine.rootObjects.Single(go => go.name == "EffectPlayer").GetComponents<UnityEngine.AudioSource>());
     }
 
     [Fact]

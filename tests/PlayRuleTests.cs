@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Game.Data;
 using GridSystem;
 using UnityEngine;
@@ -139,25 +140,43 @@ public class PlayRuleTests : GameRuleTest
     }
 
     [Fact]
-    public void MergeActionIsInvalidatedOnlyByAnotherMergeOverItsCells()
+    public void MergeActionMergesIntoTheLastPlacedBlockUnlessAnotherMergeTookACell()
     {
-        Put(0, 0, BlockType.A);
+        IBlock first = Put(0, 0, BlockType.A);
         IBlock mine = Put(1, 0, BlockType.B);
         IBlock other = Put(3, 3, BlockType.C);
+        board.history.Add(first);
+        board.history.Add(mine);
+        Recorder recorder = Record(MessageBus.Topic.BLOCKS_MERGE);
         MergeAction action = new MergeAction(new List<GridBlock> { Cell(0, 0), Cell(1, 0) }, board, bus);
         int calls = 0;
         action.callback = () => calls++;
 
         // Another merge elsewhere, and this action's own merge over its cells, leave it valid.
         Publish(MessageBus.Topic.BLOCKS_MERGE, new object(), "blocks", new[] { other });
-        Publish(MessageBus.Topic.BLOCKS_MERGE, action, "blocks", new[] { mine });
-        Run(action.Execute());
-        Assert.Equal(0, calls);
-
-        // One shared cell is enough.
-        Publish(MessageBus.Topic.BLOCKS_MERGE, new object(), "blocks", new[] { other, mine });
+        Publish(MessageBus.Topic.BLOCKS_MERGE, action, "blocks", new[] { first });
         Run(action.Execute());
         Assert.Equal(1, calls);
+        Assert.Same(Cell(1, 0), action.returnValue);
+        Assert.Equal(new[] { ".", "B" }, new[] { Letter(0, 0), Letter(1, 0) });
+        Assert.Same(action, recorder.events.Last().origin);
+        Assert.Equal(new[] { first, mine }, (IBlock[])recorder.events.Last().data["blocks"]);
+        Assert.False(Subscribed(action));
+
+        // One shared cell is enough: that action does nothing and leaves the bus too.
+        MergeAction invalidated = new MergeAction(new List<GridBlock> { Cell(1, 0), Cell(2, 0) }, board, bus);
+        invalidated.callback = () => calls++;
+        Publish(MessageBus.Topic.BLOCKS_MERGE, new object(), "blocks", new[] { other, mine });
+        Run(invalidated.Execute());
+        Assert.Equal(1, calls);
+        Assert.Equal("B", Letter(1, 0));
+        Assert.False(Subscribed(invalidated));
+    }
+
+    private bool Subscribed(MessageBus.Subscriber subscriber)
+    {
+        FieldInfo subscribers = typeof(MessageBus).GetField("subscribers", BindingFlags.NonPublic | BindingFlags.Instance);
+        return ((Dictionary<MessageBus.Topic, List<MessageBus.Subscriber>>)subscribers.GetValue(bus))[MessageBus.Topic.BLOCKS_MERGE].Contains(subscriber);
     }
 
     private static void Run(IEnumerator routine)

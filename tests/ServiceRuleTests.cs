@@ -119,6 +119,10 @@ public class ServiceRuleTests : PhoneTest
         Action<AdEvent> always = e => heard.Add("always " + ads.IsBannerShown()), once = e => heard.Add("once " + e);
         ads.AddListener(AdEvent.BANNER_SHOWN, always);
         ads.AddListener(AdEvent.BANNER_SHOWN, always);
+        // A listener may remove itself while the event fires.
+        Action<AdEvent> leaving = null;
+        leaving = e => ads.RemoveListener(AdEvent.BANNER_SHOWN, leaving);
+        ads.AddListener(AdEvent.BANNER_SHOWN, leaving);
         ads.AddListener(AdEvent.BANNER_SHOWN, once, singleFire: true);
         TextWriter console = Console.Out;
         StringWriter phoneScreen = new StringWriter();

@@ -232,7 +232,7 @@ namespace GridSystem {
 
 		public Vector3 GetGridWorldPosition(int px, int py) {
 			// Indexes px as the row; callers pass the row first.
-			return gameObject.transform.localToWorldMatrix * gridBlocks[px][py].gameObject.transform.position;
+			return gridBlocks[px][py].gameObject.transform.position;
 		}
 
         /// <param name="arr">Two dimensional string array of empty spots. Each string must have the same length and should at most be equal to the gridSize.</param>

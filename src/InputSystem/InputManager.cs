@@ -83,6 +83,7 @@ namespace InputSystem
 							return;
 
 						StartCoroutine(TouchSelectionLoop(selected, touch.fingerId));
+						break;
 					}
 				}
 			}
@@ -101,6 +102,7 @@ namespace InputSystem
 				Vector3 worldPosition = camera.ScreenToWorldPoint(Input.mousePosition);
 
 				selectable.Drag(worldPosition, deltaPosition);
+				previousMousePosition = Input.mousePosition;
 
 				yield return null;
 			}
@@ -117,8 +119,7 @@ namespace InputSystem
 			Touch touch;
 			do
 			{
-				// Ends the drag when the tracked finger is gone or input is disabled, since the
-				// loop condition alone does not stop it.
+				// Ends the drag when the tracked finger is gone or input is disabled.
 				if (Input.touches.Length == 0)
 					break;
 
@@ -138,7 +139,7 @@ namespace InputSystem
 				}
 
 				yield return null;
-			} while (touch.phase != TouchPhase.Ended || touch.phase != TouchPhase.Canceled);
+			} while (touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled);
 
 			selectable.Deselect();
 

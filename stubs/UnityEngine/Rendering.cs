@@ -85,8 +85,9 @@ namespace UnityEngine
         private Sprite() { }
 
         public Rect rect { get; private set; }
+        public Texture2D texture { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect, texture = texture };
     }
 
     /// <summary>
@@ -135,8 +136,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
     }
 
     public enum RenderTextureFormat

@@ -20,8 +20,8 @@ namespace Assets.Scripts.Framework.Services.Advertising
         private Dictionary<MoPubAdUnits, bool> _interstitialLoaded;
         private bool _bannerExists;
         /// <summary>
-        /// Set by CreateMoPubBanner and cleared only by BannerReady. While it is set, queued banner
-        /// commands wait.
+        /// Set by CreateMoPubBanner and cleared when the banner loads or fails to load. While it is
+        /// set, queued banner commands wait.
         /// </summary>
         private bool _bannerLock;
 
@@ -191,6 +191,8 @@ namespace Assets.Scripts.Framework.Services.Advertising
         {
             Debug.Log("[MoPubAdapter] Banner failed to load!");
             _bannerVisible = false;
+            // Releases the queue, so the next banner command runs the ones still waiting.
+            _bannerLock = false;
             FireListeners(AdEvent.BANNER_FAILED);
         }
 
@@ -213,16 +215,16 @@ namespace Assets.Scripts.Framework.Services.Advertising
             {
                 if (_adsEnabled)
                 {
-                    Debug.Log("[MoPubAdapter] Showing interstital of type: " + unitType);
-                    MoPub.showInterstitialAd(_adUnitIds[unitType]);
-                }
-                else
-                {
                     if (!_interstitialLoaded.ContainsKey(unitType) || !_interstitialLoaded[unitType])
                     {
                         Debug.Log("[MoPubAdapter] Can't show interstitial of type " + unitType +
                                   " as it hasn't been loaded yet, retrying the load...");
                         PrepareInterstitial(unitType);
+                    }
+                    else
+                    {
+                        Debug.Log("[MoPubAdapter] Showing interstital of type: " + unitType);
+                        MoPub.showInterstitialAd(_adUnitIds[unitType]);
                     }
                 }
             }
@@ -350,9 +352,8 @@ namespace Assets.Scripts.Framework.Services.Advertising
                 oneShot(eventType);
             }
 
-            // Iterates the live list: adding or removing a persistent listener for this event from
-            // inside a callback makes the List enumerator throw.
-            foreach (Action<AdEvent> callback in _listeners[eventType])
+            // Iterates a copy, so a callback may add or remove a persistent listener for this event.
+            foreach (Action<AdEvent> callback in _listeners[eventType].ToArray())
             {
                 callback(eventType);
             }

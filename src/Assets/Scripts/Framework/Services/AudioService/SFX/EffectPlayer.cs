@@ -5,6 +5,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX {
     class EffectPlayer : MonoBehaviour {
 
         AudioData _audioData;
+        AudioSource _source;
 
         public EffectPlayer() { }
 
@@ -27,8 +28,8 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX {
         }
 
         private void Play(AudioClip clip) {
-            AudioSource source = gameObject.AddComponent<AudioSource>();
-            source.PlayOneShot(clip);
+            // One source serves every effect; PlayOneShot lets effects overlap on it.
+            _source.PlayOneShot(clip);
         }
 
         private void Awake() {
@@ -38,6 +39,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX {
             // Needs an asset named AudioData in a Resources folder. Without it, PlayEffect fails
             // on a null _audioData.
             _audioData = Resources.Load<AudioData>("AudioData");
+            _source = gameObject.AddComponent<AudioSource>();
 
         }
     }
