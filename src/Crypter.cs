@@ -29,9 +29,9 @@ public class Crypter {
 		// is not preserved.
 		if (i_value != null && i_value.Trim() != string.Empty) {
 			ICryptoTransform encryptor = _aes.CreateEncryptor();
-			byte[] toEncrptByteArray = Encoding.UTF8.GetBytes(i_value);
-			byte[] fromEncrpytByteArray = encryptor.TransformFinalBlock(toEncrptByteArray, 0, toEncrptByteArray.Length);
-			result = Convert.ToBase64String(fromEncrpytByteArray);
+			byte[] plainBytes = Encoding.UTF8.GetBytes(i_value);
+			byte[] encryptedBytes = encryptor.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
+			result = Convert.ToBase64String(encryptedBytes);
 		}
 
 		return result;
@@ -45,9 +45,9 @@ public class Crypter {
             ICryptoTransform decryptor = _aes.CreateDecryptor();
 			// Input that is not Base64 throws FormatException. A wrong key or IV fails in
 			// TransformFinalBlock.
-			byte[] fromDecryptValueArray = Convert.FromBase64CharArray(i_value.ToCharArray(), 0, i_value.Length);
-			byte[] toDecryptValueArray = decryptor.TransformFinalBlock(fromDecryptValueArray, 0, fromDecryptValueArray.Length);
-			result = Encoding.UTF8.GetString(toDecryptValueArray);
+			byte[] encryptedBytes = Convert.FromBase64CharArray(i_value.ToCharArray(), 0, i_value.Length);
+			byte[] plainBytes = decryptor.TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
+			result = Encoding.UTF8.GetString(plainBytes);
 		}
 		
 		return result;

@@ -201,13 +201,13 @@ public class GameOverMenu : Menu
         else
         {
             var totalDuration = 1f;
-            var p1 = targetCircle.fillAmount;
+            var initialFillAmount = targetCircle.fillAmount;
 
             LeanTween.value(gameObject, value =>
             {
                 targetCircle.fillAmount = value;
             }
-            , p1, targetProgress, totalDuration)
+            , initialFillAmount, targetProgress, totalDuration)
                 .setEase(LeanTweenType.easeOutQuad).setOnComplete(() =>
                 {
                     targetCircle.fillAmount = targetProgress;
@@ -215,15 +215,15 @@ public class GameOverMenu : Menu
 
             // The text must hold a plain integer. The count resumes from it: 10 shown of a target
             // of 40 starts at 0.25; a target of 0 starts at 0 to avoid dividing by zero.
-            var v1 = int.Parse(targetText.text);
+            var currentValueCircle = int.Parse(targetText.text);
 
-            var p2 = (targetValue == 0) ? 0 : (float)v1/targetValue;
+            var valueCircleMultiplier = (targetValue == 0) ? 0 : (float)currentValueCircle/targetValue;
 
             LeanTween.value(gameObject, value =>
             {
                 targetText.text = (Mathf.CeilToInt(targetValue * value).ToString());
             },
-            p2, 1f, totalDuration)
+            valueCircleMultiplier, 1f, totalDuration)
             .setEase(LeanTweenType.easeOutQuad).setOnComplete(() =>
             {
                 targetText.text = targetValue.ToString();

@@ -131,21 +131,21 @@ public class Piece : MonoBehaviour, IPiece
     *  Add logic
     **/
 
-    public void AddBlock(IBlock blockGO)
+    public void AddBlock(IBlock block)
     {
         if (_blocks.Count == 0)
         {
-            AddFirstBlock(blockGO);
+            AddFirstBlock(block);
         }
         else
         {
-            AddAdditionalBlock(blockGO);
+            AddAdditionalBlock(block);
         }
 
-        _blocks.Add(blockGO);
+        _blocks.Add(block);
         // Blocks start at zero scale and grow in over 0.2 seconds.
-        blockGO.transform.localScale = Vector3.zero;
-        LeanTween.scale(blockGO.transform.gameObject, Vector3.one, 0.2f)
+        block.transform.localScale = Vector3.zero;
+        LeanTween.scale(block.transform.gameObject, Vector3.one, 0.2f)
             .setEase(LeanTweenType.easeInCubic);
     }
 
@@ -276,13 +276,13 @@ public class Piece : MonoBehaviour, IPiece
     *  Locals
     **/
 
-    private void AddFirstBlock(IBlock blockGO)
+    private void AddFirstBlock(IBlock block)
     {
-        blockGO.transform.SetParent(transform);
-        blockGO.transform.localPosition = Vector3.zero;
+        block.transform.SetParent(transform);
+        block.transform.localPosition = Vector3.zero;
     }
 
-    private void AddAdditionalBlock(IBlock blockGO)
+    private void AddAdditionalBlock(IBlock block)
     {
         foreach (IBlock b in _blocks)
         {
@@ -292,10 +292,10 @@ public class Piece : MonoBehaviour, IPiece
         }
 
         var lastChild = _blocks.Last();
-        blockGO.transform.SetParent(transform);
+        block.transform.SetParent(transform);
         // New block goes two spacings right of the last one, e.g. spacing 1 puts blocks at -1 and
         // 1.
-        blockGO.transform.localPosition = new Vector3(lastChild.transform.localPosition.x + blockSpacing * 2, 0, 0);
+        block.transform.localPosition = new Vector3(lastChild.transform.localPosition.x + blockSpacing * 2, 0, 0);
     }
 
     IBlock GetLowestBlock()

@@ -38,8 +38,8 @@ public class TutorialEngine : MessageBus.Subscriber
 		{
 			_mask.Initialize();
 
-			GameObject prefab = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Finger"));
-			_finger = prefab.GetComponent<Finger>();
+			GameObject fingerGO = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Finger"));
+			_finger = fingerGO.GetComponent<Finger>();
             _finger.rootCanvas = inGameMenu.transform.parent.gameObject;
 
 			_messageBus.Subscribe(MessageBus.Topic.PIECE_SPAWN, this);

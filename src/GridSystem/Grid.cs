@@ -167,12 +167,12 @@ namespace GridSystem {
 			for (int i = 0; i < gridSize; i++) {
 				for (int j = 0; j < gridSize; j++) {
 					// Calculate the GridBlocks position
-					GameObject newPiece = (GameObject)Instantiate(Resources.Load("GridBase"),
+					GameObject gridBase = (GameObject)Instantiate(Resources.Load("GridBase"),
 						GetPositionForGridIndex(j - minLeft, i - minTop, leftmost, topmost, cubesize, spacing), Quaternion.identity);
 
-					newPiece.transform.parent = gameObject.transform;
+					gridBase.transform.parent = gameObject.transform;
 
-				    GridBlock gridBlock = newPiece.AddComponent<GridBlock>(); // Add GridBlock component
+				    GridBlock gridBlock = gridBase.AddComponent<GridBlock>(); // Add GridBlock component
 					gridBlock.Init(new IntVector2(j, i), cubesize, spacing, this);
 					gridBlocks[i][j] = gridBlock;
 				}
@@ -230,9 +230,8 @@ namespace GridSystem {
 			return Mathf.RoundToInt(sum / (float)blocks.Count);
 		}
 
-		public Vector3 GetGridWorldPosition(int px, int py) {
-			// Indexes px as the row; callers pass the row first.
-			return gridBlocks[px][py].gameObject.transform.position;
+		public Vector3 GetGridWorldPosition(int row, int column) {
+			return gridBlocks[row][column].gameObject.transform.position;
 		}
 
         /// <param name="arr">Two dimensional string array of empty spots. Each string must have the same length and should at most be equal to the gridSize.</param>

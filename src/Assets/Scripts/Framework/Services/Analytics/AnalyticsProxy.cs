@@ -38,10 +38,10 @@ namespace Assets.Scripts.Framework.Services.Analytics {
             }
         }
 
-        public void TrackEvent(string st1, Dictionary<string, string> eventData = null) {
+        public void TrackEvent(string eventName, Dictionary<string, string> eventData = null) {
             // The same eventData instance, possibly null, is passed to every implementation.
             foreach (Analytics implementation in implementations) {
-                implementation.TrackEvent(st1, eventData);
+                implementation.TrackEvent(eventName, eventData);
             }
         }
         
