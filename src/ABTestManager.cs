@@ -19,7 +19,7 @@ public class ABTestManager: Provider
 
     public void AssignToGroup()
     {
-        myGroup = (Group)GetRandomGroup();
+        myGroup = GetRandomGroup();
         // The group is stored as its enum integer, so reordering Group changes saved assignments.
         ServiceLocator.GetDB().SetInt(AB_TEST_GROUP, (int)myGroup, true);
     }
@@ -32,7 +32,7 @@ public class ABTestManager: Provider
     private Group GetRandomGroup()
     {
         // Values above 50 give A, so each group gets roughly half.
-        return (Group)((Random.Range(0f, 100f) > 50f)? Group.A: Group.B);
+        return (Random.Range(0f, 100f) > 50f)? Group.A: Group.B;
     }
 
     public void Awake()

@@ -27,7 +27,7 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
         if (_dataDictionary.ContainsKey(key))
         {
             var prefab = _dataDictionary[key].prefab;
-            var go = (GameObject)GameObject.Instantiate(prefab);
+            var go = GameObject.Instantiate(prefab);
 
             go.transform.eulerAngles = _dataDictionary[key].rotation;
 
@@ -46,7 +46,7 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
         if (_dataDictionary.ContainsKey(key))
         {
             var prefab = _dataDictionary[key].sevenPrefab;
-            var go = (GameObject)GameObject.Instantiate(prefab);
+            var go = GameObject.Instantiate(prefab);
 
             go.transform.eulerAngles = _dataDictionary[key].rotation;
 

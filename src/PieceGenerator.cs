@@ -58,7 +58,7 @@ public class PieceGenerator : ScriptableObject, IPieceGenerator
 
 
 
-    var pieceGO = Instantiate(piecePrefab) as GameObject;
+    var pieceGO = Instantiate(piecePrefab);
     var piece = pieceGO.GetComponent<Piece>();
     piece.Init(_messageBus);
     var board = FindObjectOfType<Board>();
@@ -99,7 +99,7 @@ public class PieceGenerator : ScriptableObject, IPieceGenerator
       Dictionary<int, int> validWeightSet;
       // Below a 37% vowel share, or with an empty board, only vowels are drawn. For example, 3
       // vowels in 10 blocks is 0.30, so a vowel is drawn, and the counts become 4 of 11.
-      if (totalBlocks == 0 || (float)totalVowelBlocks / (float)totalBlocks < 0.37f)
+      if (totalBlocks == 0 || (float)totalVowelBlocks / totalBlocks < 0.37f)
       {
         validWeightSet = _pieceDescriptionsWithIDs
             .Where(pair => _vowels.Contains(pair.Value.blockType))
@@ -167,7 +167,7 @@ public class PieceGenerator : ScriptableObject, IPieceGenerator
     }
 
     // Generate Pieces
-    var pieceGO = Instantiate(piecePrefab) as GameObject;
+    var pieceGO = Instantiate(piecePrefab);
     var piece = pieceGO.GetComponent<Piece>();
     piece.Init(_messageBus);
 
@@ -216,7 +216,7 @@ public class PieceGenerator : ScriptableObject, IPieceGenerator
 
   IBlock GenerateBlock()
   {
-    var blockGO = Instantiate(blockPrefab) as GameObject;
+    var blockGO = Instantiate(blockPrefab);
     var block = blockGO.GetComponent<Block>();
     block.Init(_messageBus);
     return block;

@@ -151,7 +151,7 @@ public class RewardedVideoMenu : Popup {
         var currentValueCircle = int.Parse(targetText.text);
         // Start fraction of the target, e.g. showing 50 toward 100 starts at 0.5; a zero target
         // avoids division by zero.
-        var valueCircleMultiplier = targetValue != 0 ? (float)currentValueCircle / (float)targetValue : 0f;
+        var valueCircleMultiplier = targetValue != 0 ? (float)currentValueCircle / targetValue : 0f;
         LeanTween.value(gameObject, value => {
             // Rounds up so any nonzero progress shows at least 1 coin.
             targetText.text = Mathf.CeilToInt(targetValue * value).ToString();

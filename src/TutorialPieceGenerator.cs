@@ -61,7 +61,7 @@ public class TutorialPieceGenerator : ScriptableObject, IPieceGenerator
 
   IPiece GeneratePiece(TutorialStep step)
   {
-    var pieceGO = Instantiate(piecePrefab) as GameObject;
+    var pieceGO = Instantiate(piecePrefab);
     var piece = pieceGO.GetComponent<Piece>();
     piece.Init(messageBus);
 
@@ -87,7 +87,7 @@ public class TutorialPieceGenerator : ScriptableObject, IPieceGenerator
 
   IBlock GenerateBlock()
   {
-    var blockGO = Instantiate(blockPrefab) as GameObject;
+    var blockGO = Instantiate(blockPrefab);
     var block = blockGO.GetComponent<Block>();
     block.Init(messageBus);
     return block;

@@ -110,7 +110,7 @@ public class UIMaskRenderer : MonoBehaviour {
 
     private void AddSquareMaskOn(Rect rect)
     {
-        var maskObj = Instantiate(maskSquarePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var maskObj = Instantiate(maskSquarePrefab, Vector3.zero, Quaternion.identity);
 
         if (maskObj != null)
         {
