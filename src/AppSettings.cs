@@ -9,11 +9,7 @@ public class AppSettings
     {
         get
         {
-            string version = null;
-            var packageInfo = GetPackageInfo();
-            version = packageInfo.Get<string>("versionName");
-
-            return version;
+            return GetPackageInfo().Get<string>("versionName");
         }
     }
 
@@ -21,11 +17,7 @@ public class AppSettings
     {
         get
         {
-            int versionNumber = 0;
-            var packageInfo = GetPackageInfo();
-            versionNumber = packageInfo.Get<int>("versionCode");
-
-            return versionNumber;
+            return GetPackageInfo().Get<int>("versionCode");
         }
     }
 

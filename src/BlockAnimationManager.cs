@@ -31,8 +31,7 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
 
             go.transform.eulerAngles = _dataDictionary[key].rotation;
 
-            var anim = go.GetComponent<MergeAnimation>();
-            return anim;
+            return go.GetComponent<MergeAnimation>();
         }
 
         return null;
@@ -50,8 +49,7 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
 
             go.transform.eulerAngles = _dataDictionary[key].rotation;
 
-            var anim = go.GetComponent<MergeAnimation>();
-            return anim;
+            return go.GetComponent<MergeAnimation>();
         }
 
         return null;

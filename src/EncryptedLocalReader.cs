@@ -11,10 +11,8 @@ public class EncryptedLocalReader : LocalFileReader {
         // Each file line holds one encrypted value, and null marks the end of the file.
         if (!m_reader.EndOfStream) {
 
-            string encryptedLine = m_reader.ReadLine();
             // A blank line decrypts to an empty string rather than null.
-            string decryptedLine = _crypter.decrypt(encryptedLine);
-            return decryptedLine;
+            return _crypter.decrypt(m_reader.ReadLine());
 
         }
 

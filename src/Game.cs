@@ -205,20 +205,19 @@ public class Game : MonoBehaviour, MessageBus.Subscriber {
         HidePieceTray();
 
         var coinEarned = _scoreManager.coins;
-        var rawCoinEarned = coinEarned;
 
         // With no video available the event is sent now; otherwise it is sent when the popup
         // closes.
         if (ServiceLocator.GetVideoAD().isAvailable) {
-            PresentRewardedVideoPopup(rawCoinEarned, coinEarned);
+            PresentRewardedVideoPopup(coinEarned, coinEarned);
         } else {
-            PresentGameOverMenu(rawCoinEarned, animateCircles: true);
+            PresentGameOverMenu(coinEarned, animateCircles: true);
             SendGameOverEvent("gameover", coinEarned);
         }
 
         SaveHighScore();
         // Coins are granted at their base amount before the popup result is known.
-        RewardCoins(rawCoinEarned);
+        RewardCoins(coinEarned);
         didGameFinish = true;
     }
 

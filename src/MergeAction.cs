@@ -123,8 +123,7 @@ public class MergeAction : IAction, MessageBus.Subscriber
     {
         // Last throws if no history entry is in connectedBlocks. At least one connected block must
         // be in board history.
-        IBlock lastAddedBlock = _board.history.Last(block => connectedBlocks.Contains(block));
-        return lastAddedBlock;
+        return _board.history.Last(block => connectedBlocks.Contains(block));
     }
 
     /// <summary>
@@ -151,16 +150,14 @@ public class MergeAction : IAction, MessageBus.Subscriber
         {
             if (gridBlock.element.GetBlock() != lastAddedBlock)
             {
-                var element = gridBlock.element;
-                var block = element.GetBlock();
+                var block = gridBlock.element.GetBlock();
                 gridBlock.RemoveElement();
 
                 block.Destroy();
             }
         }
 
-        var gridPosBlock = lastAddedBlock.GetGridElement().gridBlock;
-        return gridPosBlock;
+        return lastAddedBlock.GetGridElement().gridBlock;
     }
 
     /// <summary>

@@ -94,12 +94,10 @@ public class PieceGenerator : ScriptableObject, IPieceGenerator
 
     for (int i = 0; i < numBlocks; i++)
     {
-      int totalVowelBlocks = vowelCount;
-      int totalBlocks = totalBlockCount;
       Dictionary<int, int> validWeightSet;
       // Below a 37% vowel share, or with an empty board, only vowels are drawn. For example, 3
       // vowels in 10 blocks is 0.30, so a vowel is drawn, and the counts become 4 of 11.
-      if (totalBlocks == 0 || (float)totalVowelBlocks / totalBlocks < 0.37f)
+      if (totalBlockCount == 0 || (float)vowelCount / totalBlockCount < 0.37f)
       {
         validWeightSet = _pieceDescriptionsWithIDs
             .Where(pair => _vowels.Contains(pair.Value.blockType))

@@ -53,9 +53,7 @@ namespace GridSystem {
             Vector3 origin = new Vector3(position.x, position.y, -10);
             Vector3 direction = new Vector3(0, 0, 1);
             
-            RaycastHit2D[] hits;
-
-            hits = Physics2D.RaycastAll(origin, direction, 100);
+            RaycastHit2D[] hits = Physics2D.RaycastAll(origin, direction, 100);
             
             foreach (RaycastHit2D hit in hits) {
                 GridBlock gridBlock = hit.transform.GetComponent<GridBlock>();

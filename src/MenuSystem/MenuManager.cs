@@ -23,13 +23,12 @@ namespace MenuSystem
         {
             // The bottom menu has no presenting menu, so a pop there does nothing.
             if (activeMenu.presentingMenu == null) return;
-            var tempMenu = activeMenu.presentingMenu;
-            tempMenu.presentedMenu = null;
+            var requestedMenu = activeMenu.presentingMenu;
+            requestedMenu.presentedMenu = null;
             activeMenu.presentingMenu = null;
 
-            var requestedMenu = tempMenu;
             var requestingMenu = activeMenu;
-            activeMenu = tempMenu;
+            activeMenu = requestedMenu;
             ToggleMenus(requestingMenu, requestedMenu, true);
         }
 

@@ -15,8 +15,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX {
         /// </summary>
         public static EffectPlayer NewPlayer() {
             GameObject player = new GameObject("EffectPlayer");
-            EffectPlayer autoPlayer = player.AddComponent<EffectPlayer>();
-            return autoPlayer;
+            return player.AddComponent<EffectPlayer>();
         }
 
         public void PlayEffect(Effect effect) {
